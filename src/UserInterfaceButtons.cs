@@ -29,6 +29,7 @@ public class UserInterfaceButtons : MonoBehaviour
     bool pickedPartToSearch = false;
     bool partFound = false;
     Part partToSearch;
+    Coroutine partFoundRoutine;
     int distanceCount = 0;
     Rect partFoundRect;
 
@@ -133,7 +134,7 @@ public class UserInterfaceButtons : MonoBehaviour
                         if (distanceCount > 60)
                         {
                             partFound = true;
-                            StartCoroutine(partWasFound());
+                            partFoundRoutine = StartCoroutine(partWasFound());
                         }
                         Debug.Log(distanceCount);
                     }
@@ -337,6 +338,10 @@ public class UserInterfaceButtons : MonoBehaviour
         }
 
         searching = false; pickedPartToSearch = false; partFound = false;
+        // The part found before the change must not be counted or unhighlighted in the new scene.
+        if (partFoundRoutine != null)
+            StopCoroutine(partFoundRoutine);
+        foundObjects = 0; animationPlaying = false;
         partToSearch = null;
         currentAnimator = null;
         models = new List<GameObject>();
@@ -377,6 +382,10 @@ public class UserInterfaceButtons : MonoBehaviour
         }
 
         searching = false; pickedPartToSearch = false; partFound = false;
+        // The part found before the change must not be counted or unhighlighted in the new scene.
+        if (partFoundRoutine != null)
+            StopCoroutine(partFoundRoutine);
+        foundObjects = 0; animationPlaying = false;
         partToSearch = null;
         currentAnimator = null;
         models = new List<GameObject>();
@@ -415,17 +424,17 @@ public class UserInterfaceButtons : MonoBehaviour
 
         if (partFound)
         {
-            infoWindow = GUILayout.Window(0, partFoundRect, PartFoundWindow, "Congratulation! " + partToSearch.name + " found");
+            partFoundRect = GUILayout.Window(0, partFoundRect, PartFoundWindow, "Congratulation! " + partToSearch.name + " found");
         }
 
         if (foundEnough)
         {
-            infoWindow = GUILayout.Window(0, partFoundRect, EnoughPartFoundWindow, "Congratulation!");
+            partFoundRect = GUILayout.Window(0, partFoundRect, EnoughPartFoundWindow, "Congratulation!");
         }
 
         if (scenarioComplete && !scneraioCompleteInfo)
         {
-            infoWindow = GUILayout.Window(0, partFoundRect, ScenarioCompleteWindow, "Congratulation!");
+            partFoundRect = GUILayout.Window(0, partFoundRect, ScenarioCompleteWindow, "Congratulation!");
         }
     }
 

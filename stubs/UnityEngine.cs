@@ -105,8 +105,16 @@ namespace UnityEngine
     public class MonoBehaviour : Component
     {
         internal bool started;
-        public void StartCoroutine(System.Collections.IEnumerator routine) => Engine.Step(routine);
+        public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+        {
+            Engine.Step(routine);
+            return new Coroutine(routine);
+        }
+
+        public void StopCoroutine(Coroutine coroutine) => Engine.Stop(coroutine.routine);
     }
+
+    public record Coroutine(System.Collections.IEnumerator routine);
 
     public record WaitForSeconds(float seconds);
 
@@ -355,6 +363,8 @@ namespace UnityEngine
             if (routine.MoveNext())
                 coroutines.Add((routine, time + ((routine.Current as WaitForSeconds)?.seconds ?? 0)));
         }
+
+        internal static void Stop(System.Collections.IEnumerator routine) => coroutines.RemoveAll(c => c.routine == routine);
 
         // Like Unity, a script's exception is logged and the frame goes on.
         static void Call(MonoBehaviour behaviour, string method)

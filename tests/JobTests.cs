@@ -88,6 +88,25 @@ public class JobTests
     }
 
     [Fact]
+    public void SceneChangeEndsTheSearchAndItsCount()
+    {
+        Example.Run("see vuforiaStones");
+        Example.Run("click Search");
+        Example.Run("camera 0 0 80");
+        Example.Run("wait 1.1");
+        Example.Run("wait 5");
+        Assert.Contains(" found\": ", Example.Run("wait 1.1"));
+        foreach (var command in new[] { "camera 0 0 0", "click Next", "click Next", "click Search", "wait 5", "camera 0 0 80" })
+            Example.Run(command);
+        for (var found = 1; found <= 2; found++)
+        {
+            Assert.Contains(" found\": ", Example.Run("wait 1.1"));
+            Assert.DoesNotContain("enough", Example.Run("wait 5"));
+        }
+        Assert.False(Data.scenes[0].searchBool);
+    }
+
+    [Fact]
     public void SecondSearchClickTakesTheRedAway()
     {
         Example.Run("see vuforiaStones");
