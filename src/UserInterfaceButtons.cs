@@ -41,7 +41,7 @@ public class UserInterfaceButtons : MonoBehaviour
     private bool foundEnough = false;
     private bool animationPlaying = false;
     private bool scenarioComplete = false;
-    private bool scneraioCompleteInfo = false;
+    private bool scenarioCompleteInfo = false;
     private int foundObjects;
 
 
@@ -173,7 +173,7 @@ public class UserInterfaceButtons : MonoBehaviour
             targetData.scenes[currentSceneInx].SceneCompleteCheck();
             targetData.ScenarioCompleteCheck();
            
-            // The window shows until ScenarioComplete sets scneraioCompleteInfo, which nothing
+            // The window shows until ScenarioComplete sets scenarioCompleteInfo, which nothing
             // here clears, so it appears once per component.
             if (targetData.scenarioComplete)
             {
@@ -193,7 +193,7 @@ public class UserInterfaceButtons : MonoBehaviour
     {
         yield return new WaitForSeconds(5f);
         scenarioComplete = false;
-        scneraioCompleteInfo = true;
+        scenarioCompleteInfo = true;
     }
 
     /// <summary>
@@ -432,7 +432,7 @@ public class UserInterfaceButtons : MonoBehaviour
             partFoundRect = GUILayout.Window(0, partFoundRect, EnoughPartFoundWindow, "Congratulation!");
         }
 
-        if (scenarioComplete && !scneraioCompleteInfo)
+        if (scenarioComplete && !scenarioCompleteInfo)
         {
             partFoundRect = GUILayout.Window(0, partFoundRect, ScenarioCompleteWindow, "Congratulation!");
         }
