@@ -23,10 +23,10 @@ public class DefaultTrackableEventHandler : MonoBehaviour
         currentTrackable = "";
         loading = true;
 
-        GameObject temp = GameObject.Find("Canvas");
+        GameObject canvasObject = GameObject.Find("Canvas");
         // Requires an object named "Canvas" in the scene; without it, Find returns null and this
         // line throws.
-        myCanvas = temp.GetComponent<Canvas>();
+        myCanvas = canvasObject.GetComponent<Canvas>();
     }
     
     // creates the buttons from the Json file
@@ -40,28 +40,28 @@ public class DefaultTrackableEventHandler : MonoBehaviour
             if (prefs != null && myCanvas != null) 
             {
                 // set the parent of the button to the canvas
-                RectTransform temp = myCanvas.GetComponent<RectTransform>();
-                GameObject temp2 = Instantiate(prefs);
-                temp2.transform.SetParent(temp);
-                temp2.transform.eulerAngles = new Vector3(90, 0, 0);
+                RectTransform canvasTransform = myCanvas.GetComponent<RectTransform>();
+                GameObject newButton = Instantiate(prefs);
+                newButton.transform.SetParent(canvasTransform);
+                newButton.transform.eulerAngles = new Vector3(90, 0, 0);
                 // The position array is read at indices 0 to 2, so each button entry needs at
                 // least three values.
-                temp2.transform.position = new Vector3((float)button.position[0], (float)button.position[1], (float)button.position[2]);
-                temp2.GetComponentInChildren<Text>().text = button.name;
+                newButton.transform.position = new Vector3(button.position[0], button.position[1], button.position[2]);
+                newButton.GetComponentInChildren<Text>().text = button.name;
 
                 // connect the button to its function and put it in the global buttons list
                 if (button.functionID == 1)
-                    temp2.GetComponent<Button>().onClick.AddListener(() => interfaceClass.nextSceneButton());
+                    newButton.GetComponent<Button>().onClick.AddListener(() => interfaceClass.nextSceneButton());
                 else if (button.functionID == 2)
-                    temp2.GetComponent<Button>().onClick.AddListener(() => interfaceClass.playAnimation(button.animation));
+                    newButton.GetComponent<Button>().onClick.AddListener(() => interfaceClass.playAnimation(button.animation));
                 else if (button.functionID == 3)
-                    temp2.GetComponent<Button>().onClick.AddListener(() => interfaceClass.LetsSearch());
+                    newButton.GetComponent<Button>().onClick.AddListener(() => interfaceClass.LetsSearch());
                 else if (button.functionID == 4)
-                    temp2.GetComponent<Button>().onClick.AddListener(() => interfaceClass.showInfoWindow());
+                    newButton.GetComponent<Button>().onClick.AddListener(() => interfaceClass.showInfoWindow());
 
                 // Buttons are kept in globalButtons so the interface class can reach them, for
                 // example when it is reset.
-                interfaceClass.globalButtons.Add(temp2);
+                interfaceClass.globalButtons.Add(newButton);
             }
         }
     }
@@ -74,9 +74,7 @@ public class DefaultTrackableEventHandler : MonoBehaviour
             TextAsset text = Resources.Load(path) as TextAsset;
             if (text != null)
             {
-                string dataAsJson = text.text;
-                TargetData targetFromJson = JsonUtility.FromJson<TargetData>(dataAsJson);
-                return targetFromJson;
+                return JsonUtility.FromJson<TargetData>(text.text);
             }
             else
             {
