@@ -78,8 +78,7 @@ public class UserInterfaceButtons : MonoBehaviour
         parts = new List<Part>();
         foreach(Model model in models) 
         { 
-               var part = model.parts;
-            foreach(Part p in part)
+            foreach(Part p in model.parts)
             {
                 p.Initialize();
                 parts.Add(p);
@@ -91,8 +90,7 @@ public class UserInterfaceButtons : MonoBehaviour
 
     public float CalcDistance(Part part)
     {
-        float distance = Vector3.Distance(Camera.main.transform.position, part.model.transform.position);
-        return distance; 
+        return Vector3.Distance(Camera.main.transform.position, part.model.transform.position);
     }
 
     public void LetsSearch()
@@ -280,8 +278,8 @@ public class UserInterfaceButtons : MonoBehaviour
                 {
                     // A model with an animator other than "none" needs an Animator component on
                     // its prefab.
-                    var animation = partModel.gameObject.GetComponent<Animator>();
-                    animation.runtimeAnimatorController = Resources.Load(modelPath + model.animator) as RuntimeAnimatorController;
+                    var animator = partModel.gameObject.GetComponent<Animator>();
+                    animator.runtimeAnimatorController = Resources.Load(modelPath + model.animator) as RuntimeAnimatorController;
                 }
                 models.Add(partModel);
                 partModel.SetActive(true);
@@ -414,7 +412,6 @@ public class UserInterfaceButtons : MonoBehaviour
         GUIStyle style = GUI.skin.label;
         int fontSize = 20;
         GUI.skin.button.fontSize = fontSize;
-        fontSize = fontSize;
         GUI.skin.box.fontSize = fontSize;
         style.fontSize = fontSize;
         if (showWindow)
